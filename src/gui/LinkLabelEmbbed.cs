@@ -1,0 +1,4 @@
+namespace QuabeLix.gui
+{
+
+}
