@@ -217,7 +217,17 @@ namespace QuabeLix.UserControls
 		/// </summary>
 		public static Folder GetShell32NameSpace(object folder)
         {
-            Type shellApplicationType = Type.GetTypeFromProgID("Shell.Application");
+            Type shellApplicationType;
+            try
+            {
+                shellApplicationType = Type.GetTypeFromProgID("Shell.Application");
+            }
+            catch (NotImplementedException)
+            {
+                // No unmanaged activation (Mono): take the Shell32 class that carries the ProgID.
+                shellApplicationType = typeof(Folder).Assembly.GetTypes().First(t => t.GetCustomAttributes(typeof(System.Runtime.InteropServices.ProgIdAttribute), false)
+                    .Any(a => ((System.Runtime.InteropServices.ProgIdAttribute)a).Value == "Shell.Application"));
+            }
             object shell = Activator.CreateInstance(shellApplicationType);
             return (Folder)shellApplicationType.InvokeMember("NameSpace", System.Reflection.BindingFlags.InvokeMethod, null, shell, new object[] { folder });
         }
