@@ -36,15 +36,22 @@ namespace QuabeLix.Tests
             return imageList;
         }
 
-        private FolderItem ShellItem(string path)
+        private static FolderItem ShellItem(string path)
         {
             return ShellOperations.GetShell32NameSpace(Path.GetDirectoryName(path)).Items().Cast<FolderItem>().Single(i => i.Path == path);
         }
 
         private class HoverLabel : LinkLabelModern
         {
-            public void Hover() { OnMouseHover(EventArgs.Empty); }
-            public void Unhover() { OnMouseLeave(EventArgs.Empty); }
+            public void Hover()
+            {
+                OnMouseHover(EventArgs.Empty);
+            }
+
+            public void Unhover()
+            {
+                OnMouseLeave(EventArgs.Empty);
+            }
         }
 
         [Fact]
