@@ -63,11 +63,11 @@ namespace QuabeLix.Tests
         [Fact]
         public void LabelUnderlinesWhileHovered()
         {
-            HoverLabel label = new HoverLabel();
+            HoverLabel label = new HoverLabel { Font = new Font(FontFamily.GenericSansSerif, 9, FontStyle.Bold) };
             label.Hover();
-            Assert.Equal(FontStyle.Underline, label.Font.Style);
+            Assert.Equal(FontStyle.Bold | FontStyle.Underline, label.Font.Style);
             label.Unhover();
-            Assert.Equal(FontStyle.Regular, label.Font.Style);
+            Assert.Equal(FontStyle.Bold, label.Font.Style);
         }
 
         [Fact]

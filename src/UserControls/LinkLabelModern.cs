@@ -49,14 +49,14 @@ namespace QuabeLix.UserControls
         private void LinkLabelModern_MouseHover(object sender, System.EventArgs e)
         {
             // MouseHover fires only after the pointer has paused, so the underline appears with a
-            // delay. The new Font is built from the current one.
-            Font = new Font(Font, FontStyle.Underline);
+            // delay. The new Font is built from the current one, with the underline added to its style.
+            Font = new Font(Font, Font.Style | FontStyle.Underline);
         }
 
         private void LinkLabelModern_MouseLeave(object sender, System.EventArgs e)
         {
-            // Sets the style to Regular rather than back to the style used before hovering.
-            Font = new Font(Font, FontStyle.Regular);
+            // Takes the underline off again, so the style used before hovering (bold, italic) stays.
+            Font = new Font(Font, Font.Style & ~FontStyle.Underline);
         }
 
         #endregion

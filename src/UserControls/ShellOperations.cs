@@ -376,6 +376,8 @@ namespace QuabeLix.UserControls
                 }
                 catch
                 {
+                    // Back in line with the images really added, so later nodes keep their own icons.
+                    imageCount = imageList.Images.Count - 1;
                     //default junk directory imageIndex, if images not supplied
                     tn.ImageIndex = 1;
                     tn.SelectedImageIndex = 2;
@@ -413,6 +415,8 @@ namespace QuabeLix.UserControls
                 }
                 catch
                 {
+                    // Back in line with the images really added, so later nodes keep their own icons.
+                    imageCount = imageList.Images.Count - 1;
                     //default junk directory imageIndex, if images not supplied
                     tn.ImageIndex = 1;
                     tn.SelectedImageIndex = 2;
