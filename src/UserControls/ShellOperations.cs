@@ -3,7 +3,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using A = Shell32;
 
 namespace QuabeLix.UserControls
 {
