@@ -147,18 +147,18 @@ namespace QuabeLix.UserControls
 		/// <param name="shellFolder"></param>
 		private static void AddRootNode(TreeView tree, ref int imageCount, ImageList imageList, ShellFolder shellFolder, bool getIcons)
 		{
-			FolderItems fis1 = GetShell32NameSpace(ShellFolder.Desktop).Items();
+			FolderItems desktopItems = GetShell32NameSpace(ShellFolder.Desktop).Items();
 			FolderItems fis;
 
 			tree.Nodes.Clear();
-			TreeNode tn0 = new TreeNode("Cloud", 0, 0);
-			tree.Nodes.Add(tn0);
+			TreeNode cloudNode = new TreeNode("Cloud", 0, 0);
+			tree.Nodes.Add(cloudNode);
 
 			bool isCloudConnector = false;
 
 			// Names are upper-cased first, so matching ignores case. Any name containing "BOX"
 			// qualifies, which includes the Dropbox names.
-			foreach (FolderItem fi in fis1)
+			foreach (FolderItem fi in desktopItems)
 			{
 				// Win 10 cloud connectors 
 				if (fi.Name.ToUpper().Contains("DROPBOX"))
@@ -185,7 +185,7 @@ namespace QuabeLix.UserControls
 				if ((fi.IsFolder && !fi.IsBrowsable) && isCloudConnector)
 				{
 					TreeNode tn1 = AddTreeNode(fi, ref imageCount, imageList, getIcons);
-					tn0.Nodes.Add(tn1);
+					cloudNode.Nodes.Add(tn1);
 					CheckForSubDirs(tn1, imageList);
 				}
 				// Reset for each item so that one match does not carry over to the next entry.
